@@ -29,6 +29,7 @@ namespace MyPersonalDB {
         private void LoadTreeView() {
             treeView.Items.Clear();
             DirectoryInfo di = new DirectoryInfo(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data"));
+            di.Create();
             foreach (DirectoryInfo dir in di.GetDirectories()) {
                 TreeViewItem db = new TreeViewItem() { Name = dir.Name, Header = dir.Name };
                 foreach (FileInfo file in dir.GetFiles("*.desc")) {

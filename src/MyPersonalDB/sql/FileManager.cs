@@ -723,15 +723,15 @@ namespace MyPersonalDB.sql
                                         Value val = new ValueNull();
                                         switch (col.GetType())
                                         {
-                                            case FieldType.INT:
+                                            case FieldType.Int:
                                                 if (!BitConverter.IsLittleEndian)
                                                 {
                                                     Array.Reverse(fieldValueBytes);
                                                 }
                                                 val = new ValueInt(BitConverter.ToInt32(fieldValueBytes, 0));
                                                 break;
-                                            case FieldType.CHAR:
-                                            case FieldType.STRING:
+                                            case FieldType.Char:
+                                            case FieldType.Varchar:
                                                 val = new ValueString(System.Text.Encoding.Default.GetString(fieldValueBytes));
                                                 break;
                                         }
@@ -849,15 +849,15 @@ namespace MyPersonalDB.sql
                                         var type = t.GetField(TablefieldTypes[fieldPosition[i]]).GetType();
                                         switch (type)
                                         {
-                                            case FieldType.INT:
+                                            case FieldType.Int:
                                                 if (!BitConverter.IsLittleEndian)
                                                 {
                                                     Array.Reverse(fieldValueBytes);
                                                 }
                                                 val = new ValueInt(BitConverter.ToInt32(fieldValueBytes, 0));
                                                 break;
-                                            case FieldType.CHAR:
-                                            case FieldType.STRING:
+                                            case FieldType.Char:
+                                            case FieldType.Varchar:
                                                 val = new ValueString(System.Text.Encoding.Default.GetString(fieldValueBytes));
                                                 break;
                                         }
@@ -937,15 +937,15 @@ namespace MyPersonalDB.sql
                                         byte[] fieldValueBytes = r.ReadBytes(byteSize[i]);
                                         switch (col.GetType())
                                         {
-                                            case FieldType.INT:
+                                            case FieldType.Int:
                                                 if (!BitConverter.IsLittleEndian)
                                                 {
                                                     Array.Reverse(fieldValueBytes);
                                                 }
                                                 valToCompare = new ValueInt(BitConverter.ToInt32(fieldValueBytes, 0));
                                                 break;
-                                            case FieldType.CHAR:
-                                            case FieldType.STRING:
+                                            case FieldType.Char:
+                                            case FieldType.Varchar:
                                                 valToCompare = new ValueString(System.Text.Encoding.Default.GetString(fieldValueBytes));
                                                 break;
                                         }
@@ -967,15 +967,15 @@ namespace MyPersonalDB.sql
                                             var type = t.GetField(TablefieldTypes[fieldPosition[i]]).GetType();
                                             switch (type)
                                             {
-                                                case FieldType.INT:
+                                                case FieldType.Int:
                                                     if (!BitConverter.IsLittleEndian)
                                                     {
                                                         Array.Reverse(fieldValueBytes);
                                                     }
                                                     val = new ValueInt(BitConverter.ToInt32(fieldValueBytes, 0));
                                                     break;
-                                                case FieldType.CHAR:
-                                                case FieldType.STRING:
+                                                case FieldType.Char:
+                                                case FieldType.Varchar:
                                                     val = new ValueString(System.Text.Encoding.Default.GetString(fieldValueBytes));
                                                     break;
                                             }
@@ -1090,15 +1090,15 @@ namespace MyPersonalDB.sql
                                     var type = t.GetField(TablefieldTypes[fieldPosition[i]]).GetType();
                                     switch (type)
                                     {
-                                        case FieldType.INT:
+                                        case FieldType.Int:
                                             if (!BitConverter.IsLittleEndian)
                                             {
                                                 Array.Reverse(fieldValueBytes);
                                             }
                                             val = new ValueInt(BitConverter.ToInt32(fieldValueBytes, 0));
                                             break;
-                                        case FieldType.CHAR:
-                                        case FieldType.STRING:
+                                        case FieldType.Char:
+                                        case FieldType.Varchar:
                                             val = new ValueString(System.Text.Encoding.Default.GetString(fieldValueBytes));
                                             break;
                                     }

@@ -1,7 +1,5 @@
 using System;
 
-using MyPersonalDB.dbms;
-using MyPersonalDB.dbms.value;
 
 namespace MyPersonalDB.sql {
 

@@ -1,6 +1,5 @@
 using System;
 
-using MyPersonalDB.dbms;
 
 namespace MyPersonalDB.sql {
 

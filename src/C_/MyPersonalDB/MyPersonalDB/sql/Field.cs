@@ -1,7 +1,5 @@
 using System;
 
-using MyPersonalDB.dbms.value;
-using MyPersonalDB.dbms;
 
 namespace MyPersonalDB.sql {
 
