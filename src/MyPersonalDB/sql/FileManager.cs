@@ -19,13 +19,13 @@ namespace MyPersonalDB.sql
         //Procura na estrutura de indice a posicao do primeiro valor igual que aparecer, rastreia no arquivo pelo registro
         private static uint SearchPositionInIndex(Index index, Value value)
         {
-            string indexName = DB.GetDirectory() + "\\" + index.GetField().GetTable().GetName() + "." + index.GetField().GetName() + ".index";
+            string indexName = Path.Combine(DB.GetDirectory(), index.GetField().GetTable().GetName() + "." + index.GetField().GetName() + ".index");
             int fieldSize = index.GetField().GetSize();
 
             FileInfo fileInf = new FileInfo(indexName);
             long filesize = fileInf.Length;
 
-            FileStream fs = new FileStream(indexName, FileMode.Open);
+            MemoryStream fs = new MemoryStream(File.ReadAllBytes(indexName));
             BinaryReader br = new BinaryReader(fs);
 
             int indexSize = fieldSize + 4; //Tamanho do indice igual a coluna + posicao do arquivo(uint)
@@ -65,13 +65,13 @@ namespace MyPersonalDB.sql
         {
             List<uint> fileAdd = new List<uint>();
 
-            string indexName = DB.GetDirectory() + "\\" + index.GetField().GetTable().GetName() + "." + index.GetField().GetName() + ".index";
+            string indexName = Path.Combine(DB.GetDirectory(), index.GetField().GetTable().GetName() + "." + index.GetField().GetName() + ".index");
             int fieldSize = index.GetField().GetSize();
 
             FileInfo fileInf = new FileInfo(indexName);
             long filesize = fileInf.Length;
 
-            FileStream fs = new FileStream(indexName, FileMode.Open);
+            MemoryStream fs = new MemoryStream(File.ReadAllBytes(indexName));
             BinaryReader br = new BinaryReader(fs);
 
             int indexSize = fieldSize + 4; //Tamanho do indice igual a coluna + posicao do arquivo(uint)
@@ -142,13 +142,13 @@ namespace MyPersonalDB.sql
             List<uint> fileAdd = new List<uint>();
 
 
-            string indexName = DB.GetDirectory() + "\\" + index.GetField().GetTable().GetName() + "." + index.GetField().GetName() + ".index";
+            string indexName = Path.Combine(DB.GetDirectory(), index.GetField().GetTable().GetName() + "." + index.GetField().GetName() + ".index");
             int fieldSize = index.GetField().GetSize();
 
             FileInfo fileInf = new FileInfo(indexName);
             long filesize = fileInf.Length;
 
-            FileStream fs = new FileStream(indexName, FileMode.Open);
+            MemoryStream fs = new MemoryStream(File.ReadAllBytes(indexName));
             BinaryReader br = new BinaryReader(fs);
 
             int indexSize = fieldSize + 4; //Tamanho do indice igual a coluna + posicao do arquivo(uint)
@@ -219,13 +219,13 @@ namespace MyPersonalDB.sql
         {
             List<uint> fileAdd = new List<uint>();
 
-            string indexName = DB.GetDirectory() + "\\" + index.GetField().GetTable().GetName() + "." + index.GetField().GetName() + ".index";
+            string indexName = Path.Combine(DB.GetDirectory(), index.GetField().GetTable().GetName() + "." + index.GetField().GetName() + ".index");
             int fieldSize = index.GetField().GetSize();
 
             FileInfo fileInf = new FileInfo(indexName);
             long filesize = fileInf.Length;
 
-            FileStream fs = new FileStream(indexName, FileMode.Open);
+            MemoryStream fs = new MemoryStream(File.ReadAllBytes(indexName));
             BinaryReader br = new BinaryReader(fs);
 
             int indexSize = fieldSize + 4; //Tamanho do indice igual a coluna + posicao do arquivo(uint)
@@ -294,13 +294,13 @@ namespace MyPersonalDB.sql
         {
             List<uint> fileAdd = new List<uint>();
 
-            string indexName = DB.GetDirectory() + "\\" + index.GetField().GetTable().GetName() + "." + index.GetField().GetName() + ".index";
+            string indexName = Path.Combine(DB.GetDirectory(), index.GetField().GetTable().GetName() + "." + index.GetField().GetName() + ".index");
             int fieldSize = index.GetField().GetSize();
 
             FileInfo fileInf = new FileInfo(indexName);
             long filesize = fileInf.Length;
 
-            FileStream fs = new FileStream(indexName, FileMode.Open);
+            MemoryStream fs = new MemoryStream(File.ReadAllBytes(indexName));
             BinaryReader br = new BinaryReader(fs);
 
             int indexSize = fieldSize + 4; //Tamanho do indice igual a coluna + posicao do arquivo(uint)
@@ -370,13 +370,13 @@ namespace MyPersonalDB.sql
             List<uint> fileAdd = new List<uint>();
 
 
-            string indexName = DB.GetDirectory() + "\\" + index.GetField().GetTable().GetName() + "." + index.GetField().GetName() + ".index";
+            string indexName = Path.Combine(DB.GetDirectory(), index.GetField().GetTable().GetName() + "." + index.GetField().GetName() + ".index");
             int fieldSize = index.GetField().GetSize();
 
             FileInfo fileInf = new FileInfo(indexName);
             long filesize = fileInf.Length;
 
-            FileStream fs = new FileStream(indexName, FileMode.Open);
+            MemoryStream fs = new MemoryStream(File.ReadAllBytes(indexName));
             BinaryReader br = new BinaryReader(fs);
 
             int indexSize = fieldSize + 4; //Tamanho do indice igual a coluna + posicao do arquivo(uint)
@@ -436,7 +436,7 @@ namespace MyPersonalDB.sql
         private static void CreateIndex(Index index)
         {
             string indexName = index.GetField().GetTable().GetName() + "." + index.GetField().GetName() + ".index";
-            System.IO.File.Create(Path.Combine(DB.GetDirectory(), indexName));
+            System.IO.File.Create(Path.Combine(DB.GetDirectory(), indexName)).Close();
         }
 
         //Adiciona nova referencia a iindice na estrutura de indice
@@ -444,6 +444,8 @@ namespace MyPersonalDB.sql
         {
             string indexName = Path.Combine(DB.GetDirectory(), index.GetField().GetTable().GetName() + "." + index.GetField().GetName() + ".index");
             int fieldSize = index.GetField().GetSize();
+            byte[] key = new byte[fieldSize];//a chave ocupa o tamanho do campo, como os leitores do indice esperam
+            Array.Copy(value.ToByteArray(), key, Math.Min(fieldSize, value.ToByteArray().Length));
 
             FileInfo fileInf = new FileInfo(indexName);
             long filesize = fileInf.Length;
@@ -455,7 +457,7 @@ namespace MyPersonalDB.sql
             if (fs.Length == 0)
             {
                 BinaryWriter bw = new BinaryWriter(fs);
-                bw.Write(value.ToByteArray());
+                bw.Write(key);
                 bw.Write(pos);
                 bw.Close();
                 fs.Close();
@@ -464,11 +466,11 @@ namespace MyPersonalDB.sql
             }
             fs.Position = fs.Length - fieldSize - 4;//posicao do valor p verificar
 
-            if (value.CompareValue(br.ReadBytes(fieldSize)) == -1)//chave eh maior que o valor do último
+            if (value.CompareValue(br.ReadBytes(fieldSize)) == 1)//chave eh maior que o valor do último
             {
                 fs.Position = fs.Length;
                 BinaryWriter bw = new BinaryWriter(fs);
-                bw.Write(value.ToByteArray());
+                bw.Write(key);
                 bw.Write(pos);
                 fs.Close();
                 bw.Close();
@@ -507,8 +509,8 @@ namespace MyPersonalDB.sql
                             bytesBehind = br.ReadBytes((int)(fs.Length - fs.Position));
 
                             BinaryWriter bw = new BinaryWriter(fs);
-                            fs.Position = tempPositionPassed - 4;
-                            bw.Write(value.ToByteArray());
+                            fs.Position = tempPositionPassed - fieldSize;
+                            bw.Write(key);
                             bw.Write(pos);
                             bw.Write(bytesBehind);
 
@@ -519,16 +521,16 @@ namespace MyPersonalDB.sql
                         }
                     }
                 }
-                if (init == end)//elemento seguinte eh maior que a chave, insere no meio
+                if (init == end || comparisonResult == 0)//elemento seguinte eh maior ou igual a chave, insere no meio
                 {
                     long tempPositionPassed = fs.Position;
-                    fs.Position -= 4;
+                    fs.Position -= fieldSize;
                     byte[] bytesBehind = new byte[fs.Length - fs.Position];
                     bytesBehind = br.ReadBytes((int)(fs.Length - fs.Position));
 
                     BinaryWriter bw = new BinaryWriter(fs);
-                    fs.Position = tempPositionPassed - 4;
-                    bw.Write(value.ToByteArray());
+                    fs.Position = tempPositionPassed - fieldSize;
+                    bw.Write(key);
                     bw.Write(pos);
                     bw.Write(bytesBehind);
 
@@ -567,7 +569,7 @@ namespace MyPersonalDB.sql
                 string json = JsonConvert.SerializeObject(tableDesc);
                 var path = System.IO.Path.Combine(DB.GetDirectory(), table.GetName());
                 File.WriteAllText(Path.ChangeExtension(path, ".desc"), json);
-                File.Create(path + ".0000.data");
+                File.Create(path + ".0000.data").Close();
                 //Criamos um index para cada campo da tabela que aceite index
                 foreach (KeyValuePair<string, Field> pair in table.GetFields())
                 {
@@ -1194,7 +1196,7 @@ namespace MyPersonalDB.sql
                     var path = System.IO.Path.Combine(DB.GetDirectory(), t.GetName());
                     int count = datafiles.Length;
                     string extensionName = count.ToString("0000");
-                    File.Create(path + "." + extensionName + ".data");
+                    File.Create(path + "." + extensionName + ".data").Close();
 
                     //Reassign this variable.
                     datafiles = di.GetFiles(filter);
@@ -1289,7 +1291,7 @@ namespace MyPersonalDB.sql
         {
             DirectoryInfo di = new DirectoryInfo(DB.GetDirectory());
 
-            string filter = t.GetName() + "*";
+            string filter = t.GetName() + ".*";
 
             var files = di.GetFiles(filter);
 
@@ -1336,7 +1338,8 @@ namespace MyPersonalDB.sql
             }
 
             var filename = Path.Combine(DB.GetDirectory(), t.GetName() + ".0000.data");
-            File.Create(filename);
+            File.Create(filename).Close();
+            LoadDatabase(DB.Name);
 
         }
         
@@ -1357,7 +1360,7 @@ namespace MyPersonalDB.sql
 
             DirectoryInfo di = new DirectoryInfo(DB.GetDirectory());
 
-            string filter = t.GetName() + "*";
+            string filter = t.GetName() + ".*";
 
             var files = di.GetFiles(filter);
 
@@ -1365,6 +1368,7 @@ namespace MyPersonalDB.sql
             {
                 file.Delete();
             }
+            LoadDatabase(DB.Name);
         }
 
         public static void DropDatabase(string nome)

@@ -8,6 +8,7 @@ namespace MyPersonalDB.sql {
         public string name;
         public FieldType type;
         public bool isNull;
+        [JsonProperty(TypeNameHandling = TypeNameHandling.Auto)]
         public Value defaultValue;
         public bool hasIndex;
         public int size;

@@ -1,5 +1,6 @@
 using System;
 using System.Text;
+using Newtonsoft.Json;
 
 namespace MyPersonalDB.sql {
     public abstract class Value {
@@ -14,6 +15,7 @@ namespace MyPersonalDB.sql {
     }
     
     public class ValueInt : Value, IComparable<ValueInt> {
+        [JsonProperty]
         private int value;
                 
         public ValueInt(int value) {
@@ -50,6 +52,7 @@ namespace MyPersonalDB.sql {
     }
 
     public class ValueString : Value, IComparable<ValueString> {
+        [JsonProperty]
         private string value;
 
         public ValueString(string value) {
@@ -63,11 +66,8 @@ namespace MyPersonalDB.sql {
         public string GetValue() { return this.value; }
 
         public override int CompareValue(byte[] bytes) {
-            string other = BitConverter.ToString(bytes);
-            if (value == other) {
-                return 0;
-            }
-            return 0;
+            string other = Encoding.Default.GetString(bytes).TrimEnd('\0');
+            return Math.Sign(value.CompareTo(other));
         }
 
         public int CompareTo(ValueString other) {
