@@ -11,6 +11,7 @@ public class Semantico : IConstants {
     private ConditionItem condition;
     private Condition tempCondition;
     private Field tempField;
+    private LogicalOperation logicalOp;
     private String queryString;
 
     public Semantico() {
@@ -341,7 +342,7 @@ public class Semantico : IConstants {
         this.tempCondition.Val1 = new ValueField(f);
 
         String opToken = token.GetLexeme();
-        switch (opToken) {
+        switch (opToken.ToLower()) {
             case "=":
             case "is":
                 this.tempCondition.Op = Operation.Equal;
@@ -400,20 +401,21 @@ public class Semantico : IConstants {
             LogicalCondition c = new LogicalCondition();
             c.Val1 = this.condition;
             c.Val2 = this.tempCondition;
+            c.Op = this.logicalOp;
             this.condition = c;
         }
     }
 
     private void action27(Token token) {
         String s = token.GetLexeme();
-        switch (s) {
+        switch (s.ToUpper()) {
             case "&&":
             case "AND":
-                ((LogicalCondition)this.condition).Op = LogicalOperation.And;
+                this.logicalOp = LogicalOperation.And;
                 break;
             case "||":
             case "OR":
-                ((LogicalCondition)this.condition).Op = LogicalOperation.Or;
+                this.logicalOp = LogicalOperation.Or;
                 break;
         }
     }

@@ -791,7 +791,7 @@ namespace MyPersonalDB.sql
             var datafiles = di.GetFiles(filter);
 
             //Se o campo do Where aceita index, usar ele para achar as primeiras posscibilidades de dados a serem lidos no arquivo
-            if (col.HasIndex())
+            if (col.HasIndex() && !(cond.Val2 is ValueNull))//o indice nao guarda NULL
             {
                 List<uint> searchResult = SearchPositionInIndex(col.GetIndex(), cond.Val2, cond.Op);
                 foreach (var ft in searchResult)

@@ -19,7 +19,7 @@ namespace MyPersonalDB.sql {
             QueryResult result = new QueryResult(this);
             try {
                 List<ItemResult> list = new List<ItemResult>();
-                if (tables.Count <= 1) {                    
+                if (tables.Count <= 1 && !(condition is LogicalCondition)) {
                     foreach (FieldDesc fd in fields) {
                         CheckFieldTable(fd);
                     }
@@ -56,12 +56,16 @@ namespace MyPersonalDB.sql {
                                 list = FileManager.GetAllItems(fields);
 
                                 FilterList(list, f1.Mask, c.Op, f2.Mask, field1.GetType(), new bool[] { removeF1, removeF2 });
+                                fields.RemoveAll(fd => (removeF1 && fd == f1) || (removeF2 && fd == f2));
                             } else {
                                 list = FileManager.GetItemsBySearch(c, fields);
                             }
                         }
                     }
-                }                
+                    list = list.Select(item => Project(item, fd => fd.Mask)).ToList();
+                } else {
+                    list = Join();
+                }
                 result.SetContent(list);
             } catch (Exception e) {
                 result.Error = true;
@@ -126,10 +130,75 @@ namespace MyPersonalDB.sql {
                     } else if(match > 1) {
                         throw new ArgumentException("Mais de uma tabela contém o campo: " + fd.Name);
                     }
+                    fd.Table = tables.First(t => FileManager.ConvertToTable(t).HasField(fd.Name)).Name;
                 } else {
                     fd.Table = fd.Table = tables[0].Name;
                 }
             }
+        }
+
+        //Todas as combinações das linhas das tabelas que satisfazem a condição, com os campos selecionados
+        private List<ItemResult> Join() {
+            foreach (FieldDesc fd in fields) {
+                CheckFieldTable(fd);
+            }
+            CheckCondition(condition);
+            List<ItemResult> rows = new List<ItemResult>() { new ItemResult(-1) };
+            foreach (TableDesc td in tables) {
+                string table = td.Name;
+                List<ItemResult> items = FileManager.GetAllItems(FileManager.ConvertToTable(td).GetFields().Keys.Select(name => new FieldDesc(name, table, table + "." + name)).ToList());
+                rows = rows.SelectMany(row => items.Select(item => Merge(row, item))).ToList();
+            }
+            return rows.Where(row => condition == null || Verify(condition, row)).Select(row => Project(row, fd => fd.Table + "." + fd.Name)).ToList();
+        }
+
+        private void CheckCondition(ConditionItem item) {
+            if (item is LogicalCondition) {
+                CheckCondition(((LogicalCondition)item).Val1);
+                CheckCondition(((LogicalCondition)item).Val2);
+            } else if (item != null) {
+                Condition c = (Condition)item;
+                CheckFieldTable(((ValueField)c.Val1).GetValue());
+                if (c.Val2 is ValueField) {
+                    CheckFieldTable(((ValueField)c.Val2).GetValue());
+                }
+            }
+        }
+
+        private bool Verify(ConditionItem item, ItemResult row) {
+            if (item is LogicalCondition) {
+                LogicalCondition lc = (LogicalCondition)item;
+                if (lc.Op == LogicalOperation.And) {
+                    return Verify(lc.Val1, row) && Verify(lc.Val2, row);
+                }
+                return Verify(lc.Val1, row) || Verify(lc.Val2, row);
+            }
+            Condition c = (Condition)item;
+            FieldDesc f1 = ((ValueField)c.Val1).GetValue();
+            Value value1 = row.GetValue(f1.Table + "." + f1.Name);
+            if (!(c.Val2 is ValueField)) {
+                return c.Verify(value1);
+            }
+            FieldDesc f2 = ((ValueField)c.Val2).GetValue();
+            Value value2 = row.GetValue(f2.Table + "." + f2.Name);
+            return !(value2 is ValueNull) && new Condition(value1, c.Op, value2).Verify(value1);
+        }
+
+        private static ItemResult Merge(ItemResult a, ItemResult b) {
+            ItemResult row = new ItemResult(-1);
+            foreach (KeyValuePair<string, Value> pair in a.GetValues().Concat(b.GetValues())) {
+                row.AddValue(pair.Key, pair.Value);
+            }
+            return row;
+        }
+
+        //Os campos selecionados na ordem do SELECT, NULL onde o registro não tem valor
+        private ItemResult Project(ItemResult item, Func<FieldDesc, string> key) {
+            ItemResult projected = new ItemResult(item.GetKey(), item.GetPos());
+            foreach (FieldDesc fd in fields) {
+                projected.AddValue(fd.Mask, item.GetValue(key(fd)));
+            }
+            return projected;
         }
 
         private bool InFields(string field, string table) {
@@ -153,6 +222,10 @@ namespace MyPersonalDB.sql {
                 remain = false;
                 Value value1 = list[i].GetValue(f1);
                 Value value2 = list[i].GetValue(f2);
+                if (value1 is ValueNull || value2 is ValueNull) { //comparação com NULL é falsa
+                    list.RemoveAt(i);
+                    continue;
+                }
                 switch (type) {
                     case FieldType.Int:
                         result = ((ValueInt)value1).CompareTo((ValueInt)value2);

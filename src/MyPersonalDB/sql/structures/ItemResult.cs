@@ -29,7 +29,7 @@ namespace MyPersonalDB.sql {
 
         public uint GetPos() { return position; }
 
-        public Value GetValue(string field) { return values[field]; }
+        public Value GetValue(string field) { return values.ContainsKey(field) ? values[field] : new ValueNull(); }
 
         public Dictionary<string, Value> GetValues() { return values; }
 

@@ -28,6 +28,9 @@ namespace MyPersonalDB.sql {
 		}
 
 		public bool Verify(Value toCheck) {
+			if (toCheck is ValueNull && !(Val2 is ValueNull)) {
+				return false; // a comparison with NULL is false
+			}
 			if (this.Val2 is ValueInt) {
 				ValueInt c = (ValueInt) Val2;
 				ValueInt e = (ValueInt) toCheck;
