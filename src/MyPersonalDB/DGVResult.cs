@@ -13,6 +13,9 @@ namespace MyPersonalDB {
             InitializeComponent();
 
             // Initialize the DataGridView.
+            if (qr.content.Count == 0) {
+                return;
+            }
             dataGridView1.ColumnCount = qr.content[0].GetValues().Count;
 
             List<String> l = new List<string>(qr.content[0].GetValues().Keys);

@@ -225,6 +225,9 @@ public class Semantico : IConstants {
 
         QueryResult result = query.Run();
         MainWindow.instance.SetStatus(result.Error ? Status.Error : Status.Good, result.Message);
+        if (result.Error) {
+            throw new SemanticError(result.Message, token.GetPosition());
+        }
 
         if(query.Type == QueryType.Select) {
             DGVResult r = new DGVResult(result);

@@ -16,7 +16,7 @@ namespace MyPersonalDB.Tests {
         }
 
         [Fact]
-        public void KeyIndexStaysInOrderAndTakesRepeatedKeys() {
+        public async Task KeyIndexStaysInOrderAndTakesRepeatedKeys() {
             DatabaseTests.CreateFresh("tbindex");
             CreateTable("t", Column("id", FieldType.Int, 4, true));
             foreach (int id in new[] { 5, 3, 9, 1 }) {
@@ -24,7 +24,9 @@ namespace MyPersonalDB.Tests {
             }
             Assert.Equal(new[] { "id=3", "id=1" }, Rows(Select("id", "t", Where("id", Operation.LowerEqual, new ValueInt(3)))));
             Assert.Equal(new[] { "id=5", "id=9" }, Rows(Select("id", "t", Where("id", Operation.GreaterThan, new ValueInt(3)))));
-            Assert.True(Task.Run(() => Ok(Insert("t", new ValueInt(3)))).Wait(10000), "INSERT of a key already there never returned");
+            Task<QueryResult> repeated = Task.Run(() => Ok(Insert("t", new ValueInt(3))));
+            Assert.Same(repeated, await Task.WhenAny(repeated, Task.Delay(10000))); // an INSERT of a key already there returns
+            await repeated;
             Assert.Equal(new[] { "id=9" }, Rows(Select("id", "t", Where("id", Operation.Equal, new ValueInt(9)))));
         }
 

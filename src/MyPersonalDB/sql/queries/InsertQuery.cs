@@ -35,7 +35,7 @@ namespace MyPersonalDB.sql {
                 FileManager.AddRecord(table, item);                
             } catch (Exception e) {
                 result.Error = true;
-                result.Message = e.StackTrace;
+                result.Message = e.Message;
             }
             return result;
         }

@@ -69,7 +69,7 @@ namespace MyPersonalDB.sql {
                 result.SetContent(list);
             } catch (Exception e) {
                 result.Error = true;
-                result.Message = e.StackTrace;
+                result.Message = e.Message;
                 Console.WriteLine(e.StackTrace);
             }            
             return result;

@@ -22,7 +22,7 @@ namespace MyPersonalDB.sql {
 				result.Message = "Database " + this.database.Name + " created";
 			} catch (Exception e) {
 				result.Error = true;
-				result.Message = e.StackTrace;
+				result.Message = e.Message;
 			}
 
 			return result;

@@ -27,7 +27,7 @@ namespace MyPersonalDB.sql {
 				result.Message = "Table " + table.GetName() + " created";
 			} catch (Exception e) {
 				result.Error = true;
-				result.Message = e.StackTrace;
+				result.Message = e.Message;
 			}
 
 			return result;
