@@ -444,8 +444,9 @@ namespace MyPersonalDB.sql
         {
             string indexName = Path.Combine(DB.GetDirectory(), index.GetField().GetTable().GetName() + "." + index.GetField().GetName() + ".index");
             int fieldSize = index.GetField().GetSize();
+            byte[] valueBytes = value.ToByteArray();
             byte[] key = new byte[fieldSize];//a chave ocupa o tamanho do campo, como os leitores do indice esperam
-            Array.Copy(value.ToByteArray(), key, Math.Min(fieldSize, value.ToByteArray().Length));
+            Array.Copy(valueBytes, key, Math.Min(fieldSize, valueBytes.Length));
 
             FileInfo fileInf = new FileInfo(indexName);
             long filesize = fileInf.Length;
