@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Reflection;
 using MyPersonalDB.sql;
 using Xunit;
@@ -71,9 +72,12 @@ namespace MyPersonalDB.Tests {
             Assert.Equal(new[] { "name='ann' age=30" }, Rows(Select("name, age", "people", Where("age", Operation.GreaterThan, new ValueInt(26)))));
             Condition idUnderAge = new Condition(new ValueField(new FieldDesc("id")), Operation.LowerThan, new ValueField(new FieldDesc("age")));
             Assert.Equal(new[] { "name='ann'", "name='dan'" }, Rows(Select("name", "people", idUnderAge)));
+            Assert.Equal(new[] { "n=5 age=30", "n=1 age=20" }, Rows(Select("id AS n, age", "people", idUnderAge)));
             Assert.Equal(new[] { "id=3 age= name='bob'", "id=9 age= name='cid'" }, Rows(Select("id, age, name", "people", Where("age", Operation.Equal, new ValueNull()))));
             Assert.Equal(new[] { "id=5", "id=1" }, Rows(Select("id", "people", Where("age", Operation.Different, new ValueNull()))));
             Assert.Empty(Rows(Select("id", "people", Where("id", Operation.Equal, new ValueNull()))));
+            Condition ageOver0 = new Condition(new ValueField(new FieldDesc("age", "people")), Operation.GreaterThan, new ValueInt(0));
+            Assert.Equal(new[] { "1", "4" }, FileManager.GetKeysBySearch(ageOver0).Select(key => key.ToString())); // the records of ann and dan, past bob's and cid's
         }
     }
 }

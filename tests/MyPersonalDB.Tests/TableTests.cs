@@ -1,3 +1,5 @@
+using System;
+using System.Linq;
 using System.Threading.Tasks;
 using MyPersonalDB.sql;
 using Xunit;
@@ -27,6 +29,14 @@ namespace MyPersonalDB.Tests {
             Task<QueryResult> repeated = Task.Run(() => Ok(Insert("t", new ValueInt(3))));
             Assert.Same(repeated, await Task.WhenAny(repeated, Task.Delay(10000))); // an INSERT of a key already there returns
             await repeated;
+            Ok(Insert("t", new ValueInt(3)));
+            Ok(Insert("t", new ValueInt(3)));
+            Func<Operation, string> ids = op => string.Join(" ", Rows(Select("id", "t", Where("id", op, new ValueInt(3)))).OrderBy(row => row));
+            Assert.Equal("id=3 id=3 id=3 id=3", ids(Operation.Equal)); // each repeated key, on both sides of the one the search meets
+            Assert.Equal("id=3 id=3 id=3 id=3 id=5 id=9", ids(Operation.GreaterEqual));
+            Assert.Equal("id=5 id=9", ids(Operation.GreaterThan));
+            Assert.Equal("id=1 id=3 id=3 id=3 id=3", ids(Operation.LowerEqual));
+            Assert.Equal("id=1", ids(Operation.LowerThan));
             Assert.Equal(new[] { "id=9" }, Rows(Select("id", "t", Where("id", Operation.Equal, new ValueInt(9)))));
         }
 

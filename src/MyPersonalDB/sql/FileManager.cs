@@ -94,6 +94,12 @@ namespace MyPersonalDB.sql
                 if (comparisonResult == 0)//Achou
                 {
                     long tempPos = fs.Position;
+                    while (tempPos >= indexSize)//volta ate o primeiro igual
+                    {
+                        fs.Position = tempPos - indexSize - fieldSize;
+                        if (value.CompareValue(br.ReadBytes(fieldSize)) != 0) { break; }
+                        tempPos -= indexSize;
+                    }
                     while (tempPos < fs.Length)
                     {
                         fs.Position = tempPos;
@@ -171,6 +177,12 @@ namespace MyPersonalDB.sql
                 if (comparisonResult == 0)//Achou
                 {
                     long tempPos = fs.Position + indexSize;
+                    while (tempPos < fs.Length)//pula os iguais seguintes
+                    {
+                        fs.Position = tempPos - fieldSize;
+                        if (value.CompareValue(br.ReadBytes(fieldSize)) != 0) { break; }
+                        tempPos += indexSize;
+                    }
                     while (tempPos < fs.Length)
                     {
                         fs.Position = tempPos;
@@ -248,6 +260,12 @@ namespace MyPersonalDB.sql
                 if (comparisonResult == 0)//Achou
                 {
                     long tempPos = fs.Position;
+                    while (tempPos + indexSize < fs.Length)//avanca ate o ultimo igual
+                    {
+                        fs.Position = tempPos + indexSize - fieldSize;
+                        if (value.CompareValue(br.ReadBytes(fieldSize)) != 0) { break; }
+                        tempPos += indexSize;
+                    }
                     while (tempPos >= 0)
                     {
                         fs.Position = tempPos;
@@ -323,6 +341,12 @@ namespace MyPersonalDB.sql
                 if (comparisonResult == 0)//Achou
                 {
                     long tempPos = fs.Position - indexSize;
+                    while (tempPos >= 0)//pula os iguais anteriores
+                    {
+                        fs.Position = tempPos - fieldSize;
+                        if (value.CompareValue(br.ReadBytes(fieldSize)) != 0) { break; }
+                        tempPos -= indexSize;
+                    }
                     while (tempPos >= 0)
                     {
                         fs.Position = tempPos;
@@ -413,8 +437,7 @@ namespace MyPersonalDB.sql
                      fileAdd = SearchPositionInIndexDifferent(index, value);
                     break;
                 case Operation.Equal:
-                    uint tempValue = SearchPositionInIndex(index, value);
-                    fileAdd.Add(tempValue);
+                    fileAdd = SearchPositionInIndexGreaterEqual(index, value).Intersect(SearchPositionInIndexLowerEqual(index, value)).ToList();//todos os iguais
                     break;
                 case Operation.GreaterEqual:
                     fileAdd = SearchPositionInIndexGreaterEqual(index, value);
@@ -746,10 +769,10 @@ namespace MyPersonalDB.sql
                                             responses.Add(idVal);
                                         }
                                         FStream.Position -= (fieldOffset[i] + byteSize[i]);
-                                        FStream.Position += totalRegisterSize;
                                         break;
                                     }
                                 }
+                                FStream.Position += totalRegisterSize;//tambem quando o campo eh NULL e nao esta no registro
                             }
                         }
                     }

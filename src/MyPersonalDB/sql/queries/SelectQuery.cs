@@ -55,7 +55,10 @@ namespace MyPersonalDB.sql {
 
                                 list = FileManager.GetAllItems(fields);
 
-                                FilterList(list, f1.Mask, c.Op, f2.Mask, field1.GetType(), new bool[] { removeF1, removeF2 });
+                                //as linhas vêm com o nome (ou alias) que o campo tem no SELECT
+                                string mask1 = fields.First(fd => fd.Name == f1.Name && fd.Table == f1.Table).Mask;
+                                string mask2 = fields.First(fd => fd.Name == f2.Name && fd.Table == f2.Table).Mask;
+                                FilterList(list, mask1, c.Op, mask2, field1.GetType(), new bool[] { removeF1, removeF2 });
                                 fields.RemoveAll(fd => (removeF1 && fd == f1) || (removeF2 && fd == f2));
                             } else {
                                 list = FileManager.GetItemsBySearch(c, fields);
