@@ -90,7 +90,7 @@ namespace MyPersonalDB.sql {
 			return this.defaultValue;
 		}
 
-		public bool AccpetsNull() {
+		public bool AcceptsNull() {
 			return this.acceptsNull;
 		}
 

@@ -1201,7 +1201,7 @@ namespace MyPersonalDB.sql
                 {
                     if (!vals.ContainsKey(pair.Key))
                     {
-                        if (!pair.Value.AccpetsNull())
+                        if (!pair.Value.AcceptsNull())
                         {
                             throw new Exception("Field " + pair.Key + " nao pode ser null");
                         }

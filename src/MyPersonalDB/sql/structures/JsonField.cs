@@ -31,7 +31,7 @@ namespace MyPersonalDB.sql {
             id = f.GetId();
             name = f.GetName();
             type = f.GetType();
-            isNull = f.AccpetsNull();
+            isNull = f.AcceptsNull();
             defaultValue = f.GetDefaultValue();
             hasIndex = f.HasIndex();
             index = f.GetIndex();

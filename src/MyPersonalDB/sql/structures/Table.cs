@@ -33,7 +33,7 @@ namespace MyPersonalDB.sql {
             filesCount = deserializedJson.filesCount;
         }
 
-        public Database GetDatabse() { return database; }
+        public Database GetDatabase() { return database; }
 
         public string GetName() { return name; }
 
