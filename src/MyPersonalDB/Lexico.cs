@@ -26,7 +26,7 @@ public class Lexico : IConstants {
             return null;
         }
 
-        int startState = this.position;
+        int startPosition = this.position;
         int currentState = 0;
         int lastState = 0;
 
@@ -50,7 +50,7 @@ public class Lexico : IConstants {
 
         if (stateAccept < 0 || (stateAccept != currentState
                             && TokenForState(lastState) == -2)) {
-            throw new LexicalError(SCANNER_ERROR[lastState], startState);
+            throw new LexicalError(SCANNER_ERROR[lastState], startPosition);
         }
 
         this.position = acceptPosition;
@@ -61,11 +61,11 @@ public class Lexico : IConstants {
             return NextToken();
         }
 
-        String lexeme = this.input.Substring(startState, acceptPosition - startState);
+        String lexeme = this.input.Substring(startPosition, acceptPosition - startPosition);
 
         token = LookupToken(token, lexeme);
 
-        return new Token(token, lexeme, startState);
+        return new Token(token, lexeme, startPosition);
     }
 
     private int NextState(char c, int state) {
