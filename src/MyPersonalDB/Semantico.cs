@@ -392,7 +392,7 @@ public class Semantico : IConstants {
     }
 
     private void action26(Token token) {
-        this.tempCondition.Val2 = (Value)this.values.Dequeue();
+        this.tempCondition.Val2 = this.values.Dequeue();
         pos25e26();
     }
 

@@ -135,7 +135,7 @@ namespace MyPersonalDB.sql {
                     }
                     fd.Table = tables.First(t => FileManager.ConvertToTable(t).HasField(fd.Name)).Name;
                 } else {
-                    fd.Table = fd.Table = tables[0].Name;
+                    fd.Table = tables[0].Name;
                 }
             }
         }
