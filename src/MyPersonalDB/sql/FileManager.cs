@@ -670,20 +670,20 @@ namespace MyPersonalDB.sql
             if (col.HasIndex())
             {
                 List<uint> searchResult = SearchPositionInIndex(col.GetIndex(), cond.Val2, cond.Op);
-                foreach (var ft in searchResult)
+                foreach (var registerPosition in searchResult)
                 {
                     //Le o arquivo
                     uint fileCountDiff = 0;
                     foreach (var df in datafiles)
                     {
-                        if (df.Length + fileCountDiff > ft) //In this case, only one occurrence was found in the index file
+                        if (df.Length + fileCountDiff > registerPosition) //In this case, only one occurrence was found in the index file
                         {
                             using (BinaryReader fRead = new BinaryReader(df.Open(FileMode.Open)))
                             {
-                                fRead.BaseStream.Position = ft - fileCountDiff; // goes to last occurence position                                              
+                                fRead.BaseStream.Position = registerPosition - fileCountDiff; // goes to last occurence position                                              
                                 Convert.ToBoolean(fRead.ReadByte()); //apenas hack -> nao uso o active nesse metodo
-                                uint idSize = BitConverter.ToUInt32(fRead.ReadBytes(4), 0);
-                                responses.Add(new ValueInt((int)idSize));
+                                uint registerId = BitConverter.ToUInt32(fRead.ReadBytes(4), 0);
+                                responses.Add(new ValueInt((int)registerId));
                             }
                         }
                         else
@@ -697,7 +697,7 @@ namespace MyPersonalDB.sql
             {
                 foreach (var fi in datafiles)
                 {
-                    using (FileStream FStream = fi.Open(FileMode.Open))//: 0 bit Active 1-4 Size 5-8 ID
+                    using (FileStream FStream = fi.Open(FileMode.Open))//: 0 Active 1-4 ID 5-8 Fields count
                     {
                         long length = FStream.Length;
                         using (BinaryReader fRead = new BinaryReader(FStream))
@@ -705,41 +705,41 @@ namespace MyPersonalDB.sql
                             while (FStream.Position < length)
                             {
                                 Convert.ToBoolean(fRead.ReadByte());
-                                byte[] sizeBytes = fRead.ReadBytes(4);
-                                byte[] linqSizeBytes = fRead.ReadBytes(4);
+                                byte[] idBytes = fRead.ReadBytes(4);
+                                byte[] fieldsCountBytes = fRead.ReadBytes(4);
 
                                 if (!BitConverter.IsLittleEndian)
                                 {
-                                    Array.Reverse(sizeBytes);
-                                    Array.Reverse(linqSizeBytes);
+                                    Array.Reverse(idBytes);
+                                    Array.Reverse(fieldsCountBytes);
                                 }
-                                int OverallSize = BitConverter.ToInt32(sizeBytes, 0);
-                                int TableSize = BitConverter.ToInt32(linqSizeBytes, 0);
+                                int registerId = BitConverter.ToInt32(idBytes, 0);
+                                int fieldsCount = BitConverter.ToInt32(fieldsCountBytes, 0);
 
-                                int[] fieldPosition = new int[TableSize];
-                                int[] fieldOffset = new int[TableSize];
-                                int[] byteSize = new int[TableSize];
+                                int[] fieldPosition = new int[fieldsCount];
+                                int[] fieldOffset = new int[fieldsCount];
+                                int[] byteSize = new int[fieldsCount];
 
                                 int totalRegisterSize = 0;
 
-                                for (int i = 0; i < TableSize; i++)
+                                for (int i = 0; i < fieldsCount; i++)
                                 {
                                     fieldPosition[i] = Convert.ToInt32(fRead.ReadByte());
-                                    byte[] temp1 = fRead.ReadBytes(4);
-                                    byte[] temp2 = fRead.ReadBytes(4);
+                                    byte[] offsetBytes = fRead.ReadBytes(4);
+                                    byte[] sizeBytes = fRead.ReadBytes(4);
 
                                     if (!BitConverter.IsLittleEndian)
                                     {
-                                        Array.Reverse(temp2);
-                                        Array.Reverse(temp1);
+                                        Array.Reverse(sizeBytes);
+                                        Array.Reverse(offsetBytes);
                                     }
 
-                                    fieldOffset[i] = BitConverter.ToInt32(temp1, 0);
-                                    byteSize[i] = BitConverter.ToInt32(temp2, 0);
+                                    fieldOffset[i] = BitConverter.ToInt32(offsetBytes, 0);
+                                    byteSize[i] = BitConverter.ToInt32(sizeBytes, 0);
                                     totalRegisterSize += byteSize[i];
                                 }
 
-                                for (int i = 0; i < TableSize; i++)
+                                for (int i = 0; i < fieldsCount; i++)
                                 {
                                     if (fieldPosition[i] == col.GetId())
                                     {
@@ -765,8 +765,7 @@ namespace MyPersonalDB.sql
                                         //Analyze value match
                                         if (cond.Verify(val))
                                         {
-                                            ValueInt idVal = new ValueInt(OverallSize);
-                                            responses.Add(idVal);
+                                            responses.Add(new ValueInt(registerId));
                                         }
                                         FStream.Position -= (fieldOffset[i] + byteSize[i]);
                                         break;
@@ -794,12 +793,12 @@ namespace MyPersonalDB.sql
             Table t = DB.GetTable(toGet[0].Table);
 
             //Cria os dicionarios de nomes
-            Dictionary<int, string> TablefieldTypes = new Dictionary<int, string>();
+            Dictionary<int, string> fieldNames = new Dictionary<int, string>();
             Dictionary<int, string> responseNames = new Dictionary<int, string>();
 
             foreach (var pair in t.GetFields())
             {
-                TablefieldTypes.Add(pair.Value.GetId(), pair.Key);
+                fieldNames.Add(pair.Value.GetId(), pair.Key);
             }
 
             //Determina os campos a serem retornados
@@ -818,52 +817,52 @@ namespace MyPersonalDB.sql
             if (col.HasIndex() && !(cond.Val2 is ValueNull))//o indice nao guarda NULL
             {
                 List<uint> searchResult = SearchPositionInIndex(col.GetIndex(), cond.Val2, cond.Op);
-                foreach (var ft in searchResult)
+                foreach (var registerPosition in searchResult)
                 {
                     //Le o arquivo
                     uint fileCountDiff = 0;
                     foreach (var df in datafiles)
                     {
-                        if (df.Length + fileCountDiff > ft) //In this case, only one occurrence was found in the index file
+                        if (df.Length + fileCountDiff > registerPosition) //In this case, only one occurrence was found in the index file
                         {
                             using (BinaryReader fRead = new BinaryReader(df.Open(FileMode.Open)))
                             {
-                                fRead.BaseStream.Position = ft - fileCountDiff; // goes to last occurence position                                              
+                                fRead.BaseStream.Position = registerPosition - fileCountDiff; // goes to last occurence position                                              
                                 Convert.ToBoolean(fRead.ReadByte()); //apenas hack -> nao uso o active nesse metodo
-                                byte[] sizeBytes = fRead.ReadBytes(4);
-                                byte[] linqSizeBytes = fRead.ReadBytes(4);
+                                byte[] idBytes = fRead.ReadBytes(4);
+                                byte[] fieldsCountBytes = fRead.ReadBytes(4);
 
                                 if (!BitConverter.IsLittleEndian)
                                 {
-                                    Array.Reverse(sizeBytes);
-                                    Array.Reverse(linqSizeBytes);
+                                    Array.Reverse(idBytes);
+                                    Array.Reverse(fieldsCountBytes);
                                 }
-                                int OverallSize = BitConverter.ToInt32(sizeBytes, 0);
-                                int TableSize = BitConverter.ToInt32(linqSizeBytes, 0);
+                                int registerId = BitConverter.ToInt32(idBytes, 0);
+                                int fieldsCount = BitConverter.ToInt32(fieldsCountBytes, 0);
 
-                                byte[] fieldPosition = new byte[TableSize];
-                                int[] fieldOffset = new int[TableSize];
-                                int[] byteSize = new int[TableSize];
+                                byte[] fieldPosition = new byte[fieldsCount];
+                                int[] fieldOffset = new int[fieldsCount];
+                                int[] byteSize = new int[fieldsCount];
 
 
-                                for (int i = 0; i < TableSize; i++)
+                                for (int i = 0; i < fieldsCount; i++)
                                 {
                                     fieldPosition[i] = fRead.ReadByte();
-                                    byte[] temp1 = fRead.ReadBytes(4);
-                                    byte[] temp2 = fRead.ReadBytes(4);
+                                    byte[] offsetBytes = fRead.ReadBytes(4);
+                                    byte[] sizeBytes = fRead.ReadBytes(4);
 
                                     if (!BitConverter.IsLittleEndian)
                                     {
-                                        Array.Reverse(temp2);
-                                        Array.Reverse(temp1);
+                                        Array.Reverse(sizeBytes);
+                                        Array.Reverse(offsetBytes);
                                     }
 
-                                    fieldOffset[i] = BitConverter.ToInt32(temp1, 0);
-                                    byteSize[i] = BitConverter.ToInt32(temp2, 0);
+                                    fieldOffset[i] = BitConverter.ToInt32(offsetBytes, 0);
+                                    byteSize[i] = BitConverter.ToInt32(sizeBytes, 0);
                                 }
 
-                                ItemResult response = new ItemResult(OverallSize, (uint)ft);
-                                for (int i = 0; i < TableSize; i++)
+                                ItemResult response = new ItemResult(registerId, registerPosition);
+                                for (int i = 0; i < fieldsCount; i++)
                                 {
                                     //Obtem dados dos campos a serem retornados
                                     if (fieldsToGet.Contains(fieldPosition[i]))
@@ -872,7 +871,7 @@ namespace MyPersonalDB.sql
                                         byte[] fieldValueBytes = fRead.ReadBytes(byteSize[i]);
 
                                         Value val = new ValueNull();
-                                        var type = t.GetField(TablefieldTypes[fieldPosition[i]]).GetType();
+                                        var type = t.GetField(fieldNames[fieldPosition[i]]).GetType();
                                         switch (type)
                                         {
                                             case FieldType.Int:
@@ -906,7 +905,7 @@ namespace MyPersonalDB.sql
             {
                 foreach (var fi in datafiles)
                 {
-                    using (FileStream FStream = fi.Open(FileMode.Open))//: 0 bit Active 1-4 Size 5-8 Size
+                    using (FileStream FStream = fi.Open(FileMode.Open))//: 0 Active 1-4 ID 5-8 Fields count
                     {
                         long length = FStream.Length;
                         using (BinaryReader r = new BinaryReader(FStream))
@@ -919,43 +918,43 @@ namespace MyPersonalDB.sql
                                 uint registerPosition = (uint)FStream.Position;
                                 Console.WriteLine("Registro {1} na pos {0}", registerPosition, positionsRead);
                                 Convert.ToBoolean(r.ReadByte());
-                                byte[] sizeBytes = r.ReadBytes(4);
-                                byte[] linqSizeBytes = r.ReadBytes(4);
+                                byte[] idBytes = r.ReadBytes(4);
+                                byte[] fieldsCountBytes = r.ReadBytes(4);
 
                                 if (!BitConverter.IsLittleEndian)
                                 {
-                                    Array.Reverse(sizeBytes);
-                                    Array.Reverse(linqSizeBytes);
+                                    Array.Reverse(idBytes);
+                                    Array.Reverse(fieldsCountBytes);
                                 }
-                                int OverallSize = BitConverter.ToInt32(sizeBytes, 0);
-                                int TableSize = BitConverter.ToInt32(linqSizeBytes, 0);
+                                int registerId = BitConverter.ToInt32(idBytes, 0);
+                                int fieldsCount = BitConverter.ToInt32(fieldsCountBytes, 0);
 
-                                byte[] fieldPosition = new byte[TableSize];
-                                int[] fieldOffset = new int[TableSize];
-                                int[] byteSize = new int[TableSize];
+                                byte[] fieldPosition = new byte[fieldsCount];
+                                int[] fieldOffset = new int[fieldsCount];
+                                int[] byteSize = new int[fieldsCount];
 
                                 int totalRegisterSize = 0;
 
-                                for (int i = 0; i < TableSize; i++)
+                                for (int i = 0; i < fieldsCount; i++)
                                 {
                                     fieldPosition[i] = r.ReadByte();
-                                    byte[] temp1 = r.ReadBytes(4);
-                                    byte[] temp2 = r.ReadBytes(4);
+                                    byte[] offsetBytes = r.ReadBytes(4);
+                                    byte[] sizeBytes = r.ReadBytes(4);
 
                                     if (!BitConverter.IsLittleEndian)
                                     {
-                                        Array.Reverse(temp2);
-                                        Array.Reverse(temp1);
+                                        Array.Reverse(sizeBytes);
+                                        Array.Reverse(offsetBytes);
                                     }
 
-                                    fieldOffset[i] = BitConverter.ToInt32(temp1, 0);
-                                    byteSize[i] = BitConverter.ToInt32(temp2, 0);
+                                    fieldOffset[i] = BitConverter.ToInt32(offsetBytes, 0);
+                                    byteSize[i] = BitConverter.ToInt32(sizeBytes, 0);
                                     totalRegisterSize += (byteSize[i]);
                                 }
-                                ItemResult response = new ItemResult(OverallSize, registerPosition);
+                                ItemResult response = new ItemResult(registerId, registerPosition);
 
                                 Value valToCompare = new ValueNull();
-                                for (int i = 0; i < TableSize; i++)
+                                for (int i = 0; i < fieldsCount; i++)
                                 {
                                     if (fieldPosition[i].Equals(col.GetId()))
                                     {
@@ -981,7 +980,7 @@ namespace MyPersonalDB.sql
 
                                 if (cond.Verify(valToCompare))
                                 {
-                                    for (int i = 0; i < TableSize; i++)
+                                    for (int i = 0; i < fieldsCount; i++)
                                     {
                                         //Obtém dados dos campos a serem retornados
                                         if (fieldsToGet.Contains(fieldPosition[i]))
@@ -990,7 +989,7 @@ namespace MyPersonalDB.sql
                                             byte[] fieldValueBytes = r.ReadBytes(byteSize[i]);
 
                                             Value val = new ValueNull();
-                                            var type = t.GetField(TablefieldTypes[fieldPosition[i]]).GetType();
+                                            var type = t.GetField(fieldNames[fieldPosition[i]]).GetType();
                                             switch (type)
                                             {
                                                 case FieldType.Int:
@@ -1038,12 +1037,12 @@ namespace MyPersonalDB.sql
             Table t = DB.GetTable(toGet[0].Table);
 
             //Cria os dicionarios de nomes
-            Dictionary<int, string> TablefieldTypes = new Dictionary<int, string>();
+            Dictionary<int, string> fieldNames = new Dictionary<int, string>();
             Dictionary<int, string> responseNames = new Dictionary<int, string>();
 
             foreach (var pair in t.GetFields())
             {
-                TablefieldTypes.Add(pair.Value.GetId(), pair.Key);
+                fieldNames.Add(pair.Value.GetId(), pair.Key);
             }
 
             //Determina os campos a serem retornados
@@ -1061,7 +1060,7 @@ namespace MyPersonalDB.sql
 
             foreach (var fi in datafiles)
             {
-                using (FileStream FStream = fi.Open(FileMode.Open))//: 0 bit Active 1-4 Size 5-8 Size
+                using (FileStream FStream = fi.Open(FileMode.Open))//: 0 Active 1-4 ID 5-8 Fields count
                 {
                     long length = FStream.Length;
                     using (BinaryReader r = new BinaryReader(FStream))
@@ -1071,41 +1070,41 @@ namespace MyPersonalDB.sql
                         {
                             uint registerPosition = (uint)FStream.Position;
                             Convert.ToBoolean(r.ReadByte());
-                            byte[] sizeBytes = r.ReadBytes(4);
-                            byte[] linqSizeBytes = r.ReadBytes(4);
+                            byte[] idBytes = r.ReadBytes(4);
+                            byte[] fieldsCountBytes = r.ReadBytes(4);
 
                             if (!BitConverter.IsLittleEndian)
                             {
-                                Array.Reverse(sizeBytes);
-                                Array.Reverse(linqSizeBytes);
+                                Array.Reverse(idBytes);
+                                Array.Reverse(fieldsCountBytes);
                             }
-                            int OverallSize = BitConverter.ToInt32(sizeBytes, 0);
-                            int TableSize = BitConverter.ToInt32(linqSizeBytes, 0);
+                            int registerId = BitConverter.ToInt32(idBytes, 0);
+                            int fieldsCount = BitConverter.ToInt32(fieldsCountBytes, 0);
 
-                            byte[] fieldPosition = new byte[TableSize];
-                            int[] fieldOffset = new int[TableSize];
-                            int[] byteSize = new int[TableSize];
+                            byte[] fieldPosition = new byte[fieldsCount];
+                            int[] fieldOffset = new int[fieldsCount];
+                            int[] byteSize = new int[fieldsCount];
 
                             int totalRegisterSize = 0;
 
-                            for (int i = 0; i < TableSize; i++)
+                            for (int i = 0; i < fieldsCount; i++)
                             {
                                 fieldPosition[i] = r.ReadByte();
-                                byte[] temp1 = r.ReadBytes(4);
-                                byte[] temp2 = r.ReadBytes(4);
+                                byte[] offsetBytes = r.ReadBytes(4);
+                                byte[] sizeBytes = r.ReadBytes(4);
 
                                 if (!BitConverter.IsLittleEndian)
                                 {
-                                    Array.Reverse(temp2);
-                                    Array.Reverse(temp1);
+                                    Array.Reverse(sizeBytes);
+                                    Array.Reverse(offsetBytes);
                                 }
 
-                                fieldOffset[i] = BitConverter.ToInt32(temp1, 0);
-                                byteSize[i] = BitConverter.ToInt32(temp2, 0);
+                                fieldOffset[i] = BitConverter.ToInt32(offsetBytes, 0);
+                                byteSize[i] = BitConverter.ToInt32(sizeBytes, 0);
                                 totalRegisterSize += byteSize[i];
                             }
-                            ItemResult response = new ItemResult(OverallSize, registerPosition);
-                            for (int i = 0; i < TableSize; i++)
+                            ItemResult response = new ItemResult(registerId, registerPosition);
+                            for (int i = 0; i < fieldsCount; i++)
                             {
                                 if (fieldsToGet.Contains(fieldPosition[i]))
                                 {
@@ -1113,7 +1112,7 @@ namespace MyPersonalDB.sql
                                     byte[] fieldValueBytes = r.ReadBytes(byteSize[i]);
                                     
                                     Value val = new ValueNull();
-                                    var type = t.GetField(TablefieldTypes[fieldPosition[i]]).GetType();
+                                    var type = t.GetField(fieldNames[fieldPosition[i]]).GetType();
                                     switch (type)
                                     {
                                         case FieldType.Int:
@@ -1353,7 +1352,7 @@ namespace MyPersonalDB.sql
                         file.Delete();
                         break;
                     case ".index":
-                        using (FileStream FStream = file.Open(FileMode.Open))//: 0 bit Active 1-4 Size 5-8 Size
+                        using (FileStream FStream = file.Open(FileMode.Open))
                         {
                             FStream.SetLength(0);
                         }
