@@ -529,8 +529,7 @@ namespace MyPersonalDB.sql
                         {
                             long tempPositionPassed = fs.Position + indexSize;
                             fs.Position += 4;
-                            byte[] bytesBehind = new byte[fs.Length - fs.Position];
-                            bytesBehind = br.ReadBytes((int)(fs.Length - fs.Position));
+                            byte[] bytesBehind = br.ReadBytes((int)(fs.Length - fs.Position));
 
                             BinaryWriter bw = new BinaryWriter(fs);
                             fs.Position = tempPositionPassed - fieldSize;
@@ -549,8 +548,7 @@ namespace MyPersonalDB.sql
                 {
                     long tempPositionPassed = fs.Position;
                     fs.Position -= fieldSize;
-                    byte[] bytesBehind = new byte[fs.Length - fs.Position];
-                    bytesBehind = br.ReadBytes((int)(fs.Length - fs.Position));
+                    byte[] bytesBehind = br.ReadBytes((int)(fs.Length - fs.Position));
 
                     BinaryWriter bw = new BinaryWriter(fs);
                     fs.Position = tempPositionPassed - fieldSize;
